@@ -28,9 +28,10 @@ public class Fx2RendoComTests
         string[] args = Args("accs");
         Assert.Equal(1, _com.Execute(Folder + "\\", args));
         Assert.Equal("app.csv", args[3]);
-        Assert.StartsWith("Fx2AccsDomain FxnAccs.exe ", LastRun());
-        Assert.Contains("FxnAccs.exe.config", LastRun());
-        Assert.EndsWith(" accs plugin xfdl app.csv", LastRun());
+        string run = LastRun();
+        Assert.StartsWith("Fx2AccsDomain FxnAccs.exe ", run);
+        Assert.Contains("FxnAccs.exe.config", run);
+        Assert.EndsWith(" accs plugin xfdl app.csv", run);
         Assert.Equal(2, _com.Execute(Folder, Args("ACCS")));
     }
 
@@ -38,9 +39,10 @@ public class Fx2RendoComTests
     public void OtherKindRunsTheCsvGeneratorWithArgsAsGiven()
     {
         _com.Execute(Folder, Args("ANS"));
-        Assert.StartsWith("Fx2MkKmkCsvRendoDomain FxnMkKmkCsv.exe ", LastRun());
-        Assert.Contains("FxnMkKmkCsv.exe.config", LastRun());
-        Assert.EndsWith(" ANS plugin xfdl \"app.csv\"", LastRun());
+        string run = LastRun();
+        Assert.StartsWith("Fx2MkKmkCsvRendoDomain FxnMkKmkCsv.exe ", run);
+        Assert.Contains("FxnMkKmkCsv.exe.config", run);
+        Assert.EndsWith(" ANS plugin xfdl \"app.csv\"", run);
     }
 
     [Fact]
