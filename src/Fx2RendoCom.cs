@@ -41,8 +41,7 @@ namespace SELROTEC.ACSystem.Fxn.Client
                     _accsDomain = AppDomain.CreateDomain("Fx2AccsDomain", null, appDomainSetup);
                 }
                 // Accsプログラム（プログラムカテゴリ；クライアント）の実行
-                int ret = _accsDomain.ExecuteAssembly(fxFolder + @"\FxnAccs.exe", AppDomain.CurrentDomain.Evidence, args);
-                return ret;
+                return _accsDomain.ExecuteAssembly(fxFolder + @"\FxnAccs.exe", AppDomain.CurrentDomain.Evidence, args);
             }
 
             // ACANS用のApplicationDomainは、設定していない場合のみ設定。削除していったん設定したった後はそのまま流用する。
@@ -54,8 +53,7 @@ namespace SELROTEC.ACSystem.Fxn.Client
             }
 
             // mkKmkCsvコンポーネントの実行
-            int ret2 = _mkKmkDomain.ExecuteAssembly(fxFolder + @"\FxnMkKmkCsv.exe", AppDomain.CurrentDomain.Evidence, args);
-            return ret2;
+            return _mkKmkDomain.ExecuteAssembly(fxFolder + @"\FxnMkKmkCsv.exe", AppDomain.CurrentDomain.Evidence, args);
         }
 
         /// <summary>
